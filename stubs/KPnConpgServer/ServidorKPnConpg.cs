@@ -31,8 +31,12 @@ namespace KPnConpgServer
 
         private static string Valor(object valor)
         {
+            if (valor == null)
+            {
+                return "null";
+            }
             System.Array arreglo = valor as System.Array;
-            return arreglo == null || valor is string ? Convert.ToString(valor) : string.Join(",", arreglo.Cast<object>());
+            return arreglo == null ? Convert.ToString(valor) : string.Join(",", arreglo.Cast<object>());
         }
 
         private string Atender(string operacion, params object[] valores)
@@ -106,7 +110,7 @@ namespace KPnConpgServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Atender("Generic", pDataIN);
+            Atender("Generic", (object)pDataIN);
             pDataOUT = Textos(pDataIN);
             return pDataIN.Length;
         }
@@ -130,18 +134,18 @@ namespace KPnConpgServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Atender("GenerarRMT", pDataIN);
+            Atender("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Atender("AsignaEmpresa", pDataIN);
+            Atender("AsignaEmpresa", (object)pDataIN);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Atender("EjecutarSQL", pDataIN);
+            Atender("EjecutarSQL", (object)pDataIN);
             pDataOUT = Textos(pDataIN);
             pStError = "";
             return 0;
