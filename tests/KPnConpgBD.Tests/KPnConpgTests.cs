@@ -169,13 +169,13 @@ namespace KPnConpgBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_SinServidor_Responde0ConElError()
+        public void ProgramLogin_SinServidor_Responde1ConElError()
         {
             KPnConpg kpn = Conectar("ana");
             servidor.Abort();
             object datos;
             string error;
-            Assert.Equal(0, kpn.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
+            Assert.Equal(1, kpn.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
             Assert.NotEmpty(error);
         }
 
