@@ -451,8 +451,7 @@ namespace KPnConpgBD
             try
             {
                 Object[] pDatoIN = (Object[])pDataIN;
-                int RESP = com.GenerarRMT(pDatoIN);
-                return RESP;
+                return com.GenerarRMT(pDatoIN);
             }
             catch (FaultException ex)
             {
